@@ -24,6 +24,12 @@ namespace Welririx.MyWelririx {
 		protected NavigationBar NavigationBar1;
 
 
+		protected override void OnInit(System.EventArgs e)
+		{
+			InitializeComponent();
+			base.OnInit(e);
+		}
+
 		private void InitializeComponent() {
 			this.HeaderTitle = "My Contoso Preferences";
 			return;

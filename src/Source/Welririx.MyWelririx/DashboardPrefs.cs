@@ -36,6 +36,12 @@ namespace Welririx.MyWelririx
             get { return PreferencesTree; }
         }
 
+		protected override void OnInit(System.EventArgs e)
+		{
+			InitializeComponent();
+			base.OnInit(e);
+		}
+
 		private void InitializeComponent()
 		{    
             HeaderTitle = "Dashboard Preferences";

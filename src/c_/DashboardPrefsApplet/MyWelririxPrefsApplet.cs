@@ -20,7 +20,6 @@ using Welririx.UI.Web.Controls;
 using Welririx.WorkManagement;
 using Welririx.GIS;
 using Welririx.MyWelririx.Baa;
-using Welririx.MyWelririx.Gis;
 using Welririx.MyWelririx.WorkOrders;
 using Welririx.MyWelririx.Inventory;
 
@@ -371,6 +370,37 @@ namespace Welririx.MyWelririx
             }
             return res;
         }
+
+		/// <summary>
+		/// Deletes the user's saved My Welririx items and drops the preferences being edited, so that nothing the user
+		/// saved is written back; ClearPreferences then deletes the user's stored preferences.
+		/// </summary>
+		private Result ClearAllPreference()
+		{
+			Result res = Result.Success;
+			MyWelririxItemUserConfigCollection oCollection = m_oUserConfigCollection;
+			for (int i = oCollection.Count - 1; i >= 0; i--)
+			{
+				oCollection.RemoveAt(i);
+			}
+			oCollection.Save();
+
+			_CurrentConfig = null;
+			_CurrentPanelConfig = null;
+			_CurrentGaugeConfig = null;
+			_GISPreferences = null;
+			_GeneralPreferences = null;
+			_AssetLifeHistoryPreferences = null;
+			_AssetPreferences = null;
+			_WorkOrderApprovalPreferences = null;
+			_InventoryApprovalPreferences = null;
+			_WorkOrderSummaryPreferences = null;
+			_CustomPreferenceValues = new Dictionary<string, object>();
+			_CurrentPrefType = PrefTypes.None;
+			ClearStateValue(m_sCurrentItemIdStateId);
+			res += SwapView(MyWelririxPage.UserControlContainer, PagePath + "/NoPrefs.ascx");
+			return res;
+		}
 
 		public Result
 			evt_TreeNodeSelect()

@@ -13,6 +13,10 @@ namespace Welririx.MyWelririx
 	/// </summary>
 	public class MyWelririxPage : Page
 	{
+		/// <summary>
+		/// The id of the container that the preference panes are swapped into.
+		/// </summary>
+		public const string UserControlContainer = "UserControlContainer1";
 		protected Button button1;
 		protected Button button2;
 		protected NavigationBar NavigationBar1;

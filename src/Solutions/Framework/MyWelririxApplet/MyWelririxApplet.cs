@@ -14,7 +14,7 @@ using Welririx.Core.Data;
 using Welririx.Core.Data.Paging;
 using Welririx.Core.Configuration;
 using Welririx.Core.ConfigurationNew.Derived.Dashboard;
-using Welririx.Core.ServerApplication;
+using static Welririx.Core.ServerApplication;
 using Welririx.Core.Prefs;
 using Welririx.Core.Dataservices;
 using Welririx.Resources;
@@ -154,6 +154,14 @@ namespace Welririx.MyWelririx
 			Result oResult = Result.Success;
 			oResult = RefreshToDoList();
 			return oResult;
+		}
+
+		/// <summary>
+		/// Called back when the map that RequestMapDrawer opened is closed; My Welririx has nothing to redraw.
+		/// </summary>
+		public Result MapDelegate(params object[] args)
+		{
+			return Result.Success;
 		}
 
 		#endregion

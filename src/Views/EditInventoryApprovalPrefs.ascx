@@ -1,0 +1,3 @@
+<%@ Control Language="C#" Inherits="Welririx.MyWelririx.EditInventoryApprovalPrefs" %>
+<welririx:DropDownBox id="DropDownBox1" runat="server" />
+<welririx:Grid id="gInventoryApprovals" runat="server" MultiSelect="true" />

@@ -1,0 +1,2 @@
+<%@ Control Language="C#" Inherits="System.Web.UI.UserControl" %>
+<welririx:Grid id="gdWOQuickLink" runat="server" />

@@ -1,0 +1,2 @@
+<%@ Control Language="C#" Inherits="System.Web.UI.UserControl" %>
+<asp:PlaceHolder id="dashboard_sampleDashboard" runat="server" />

@@ -1,0 +1,20 @@
+// Stand-in for the Welririx host: framework namespaces that the module's files import but use no type of; one placeholder type each makes them exist.
+namespace Welririx.AssetManagement { internal static class NamespaceAnchor { } }
+namespace Welririx.Core.AccessControl { internal static class NamespaceAnchor { } }
+namespace Welririx.Core.Business.Utils { internal static class NamespaceAnchor { } }
+namespace Welririx.Core.Configuration { internal static class NamespaceAnchor { } }
+namespace Welririx.Core.Data.Provider { internal static class NamespaceAnchor { } }
+namespace Welririx.Core.GIS.PushPin { internal static class NamespaceAnchor { } }
+namespace Welririx.Core.Images { internal static class NamespaceAnchor { } }
+namespace Welririx.Core.Properties { internal static class NamespaceAnchor { } }
+namespace Welririx.Core.Queue { internal static class NamespaceAnchor { } }
+namespace Welririx.Core.Security.Provider { internal static class NamespaceAnchor { } }
+namespace Welririx.Core.ThreadSecurity { internal static class NamespaceAnchor { } }
+namespace Welririx.Databound.Core { internal static class NamespaceAnchor { } }
+namespace Welririx.Diagnostics { internal static class NamespaceAnchor { } }
+namespace Welririx.Resources { internal static class NamespaceAnchor { } }
+namespace Welririx.Security.Authentication { internal static class NamespaceAnchor { } }
+namespace Welririx.UI.Web.Applets { internal static class NamespaceAnchor { } }
+namespace Welririx.UI.Web.Messages { internal static class NamespaceAnchor { } }
+namespace Welririx.UI.Web.ProductionControls { internal static class NamespaceAnchor { } }
+namespace Welririx.Workspace.Base { internal static class NamespaceAnchor { } }
