@@ -168,7 +168,7 @@ namespace Welririx.UI.Web
 			catch (Exception ex)
 			{
 				Exception inner = ex is TargetInvocationException && ex.InnerException != null ? ex.InnerException : ex;
-				res = new Result(99, ResultSeverity.EXCEPTION, inner.GetType().Name + ": " + inner.Message);
+				res = new Result(99, ResultSeverity.EXCEPTION, inner.GetType().Name + ": " + inner.Message + (Environment.GetEnvironmentVariable("WTRACE") != null ? inner.StackTrace : ""));
 			}
 			if (res != null && !res.IsSuccess)
 			{

@@ -201,6 +201,7 @@ namespace Welririx.MyWelririx
 		public Result AddDashboard(string sFamilyName, string sDashboardTitle)
 		{
 			Result oResult = Result.Success;
+			SaveStateValue(m_OriginalDashboardsKey, MyWelririxItemUserConfigCollection.Get(CurrentUser));
 
 			FamilyConfigElement oFamilyConfig = Welririx.Core.ServerApplication.MyWelririx.Config.Families.GetFamily(sFamilyName);
 			foreach (IMyWelririxItemConfigElement oItem in oFamilyConfig.AllChildren)
@@ -583,7 +584,7 @@ namespace Welririx.MyWelririx
             //town hall #503
             //other features call the method without the id substring.. not sure of what this matters
             //this method and the one on the aspx should be the only places calling this
-            id = id.Substring(10);
+            id = id.Substring(12);
 			int left = int.Parse(x.SeparateBy(new char[] { '.' })[0]);
 			int top = int.Parse(y.SeparateBy(new char[] { '.' })[0]);
 			int order = int.Parse(z.SeparateBy(new char[] { '.' })[0]);
