@@ -16,7 +16,7 @@ namespace Welririx.Core.Data
 	{
 		private const string ConnectionType = "Mono.Data.Sqlite.SqliteConnection, Mono.Data.Sqlite, Version=4.0.0.0, Culture=neutral, PublicKeyToken=0738eb9f132ed756";
 
-		private static DbConnection s_Connection;
+		internal static DbConnection s_Connection;
 
 		/// <summary>
 		/// The open connection; the first use creates and seeds the database.

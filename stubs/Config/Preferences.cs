@@ -89,7 +89,7 @@ namespace Welririx.Core.Prefs
 	/// </summary>
 	public class UserPreferences : DatabaseStoredPreferences
 	{
-		private static readonly Dictionary<string, UserPreferences> s_Users = new Dictionary<string, UserPreferences>();
+		internal static readonly Dictionary<string, UserPreferences> s_Users = new Dictionary<string, UserPreferences>();
 
 		private UserPreferences(string userName)
 		{

@@ -394,7 +394,7 @@ namespace Welririx.UI.Web.Controls
 	/// </summary>
 	public class MyWelririxItemUserConfigCollection : IEnumerable
 	{
-		private static readonly Dictionary<string, List<MyWelririxItemUserConfig>> s_Saved = new Dictionary<string, List<MyWelririxItemUserConfig>>();
+		internal static readonly Dictionary<string, List<MyWelririxItemUserConfig>> s_Saved = new Dictionary<string, List<MyWelririxItemUserConfig>>();
 
 		private readonly List<MyWelririxItemUserConfig> m_Items = new List<MyWelririxItemUserConfig>();
 		private string m_UserName;

@@ -58,7 +58,7 @@ namespace Welririx.UI.Web
 		private static readonly Dictionary<string, VisualApplet> s_Live = new Dictionary<string, VisualApplet>();
 		private static readonly List<VisualApplet> s_PendingLoad = new List<VisualApplet>();
 		private static readonly Dictionary<Control, Dictionary<string, string>> s_Attributes = new Dictionary<Control, Dictionary<string, string>>();
-		private static List<string> s_Sent = new List<string>();
+		private static List<object> s_Sent = new List<object>();
 		private static Welririx.UI.Web.Controls.Page s_Shell;
 		private static int s_NextId;
 
@@ -80,10 +80,13 @@ namespace Welririx.UI.Web
 		}
 
 		/// <summary>
-		/// Starts a new run: a new session, no applets, the stand-in user signed in.
+		/// Starts a new run: a new session, no applets, the sample data and preferences as shipped, the stand-in user signed in.
 		/// </summary>
 		public static void Start()
 		{
+			Welririx.Core.Prefs.UserPreferences.s_Users.Clear();
+			MyWelririxItemUserConfigCollection.s_Saved.Clear();
+			Welririx.Core.Data.SampleDatabase.s_Connection = null;
 			s_Records.Clear();
 			s_Windows.Clear();
 			s_Attributes.Clear();
@@ -137,7 +140,7 @@ namespace Welririx.UI.Web
 
 		private static IList<string> Run(Func<Result> action)
 		{
-			s_Sent = new List<string>();
+			s_Sent = new List<object>();
 			s_Live.Clear();
 			s_PendingLoad.Clear();
 			Result res;
@@ -176,7 +179,7 @@ namespace Welririx.UI.Web
 			}
 			string top = CurrentPage.ViewPage as string;
 			s_Sent.Add("On top: " + (top ?? "(nothing)") + (top != null && s_Titles.ContainsKey(top) ? " \"" + s_Titles[top] + "\"" : ""));
-			return s_Sent;
+			return s_Sent.Select(Convert.ToString).ToList();
 		}
 
 		/// <summary>
@@ -417,6 +420,7 @@ namespace Welririx.UI.Web
 			Send("Closed " + record.Moniker);
 			if (parent != null && record.Callback != null)
 			{
+				BindIn(Instance(parent, null));
 				res += CallRule(parent, record.Callback, values);
 			}
 			return res;
@@ -662,11 +666,12 @@ namespace Welririx.UI.Web
 
 		#region What the browser is sent
 		/// <summary>
-		/// Records a command, box or message for the browser.
+		/// Records a command, box or message for the browser; a command is written out when the event ends, as it then is.
 		/// </summary>
-		internal static Result Send(string text)
+		internal static Result Send(object item)
 		{
-			s_Sent.Add(text);
+			string text = item.ToString();
+			s_Sent.Add(item);
 			if (text.StartsWith("CmdTreeResetStateChangeList"))
 			{
 				foreach (Tree tree in Descendants(CurrentPage).OfType<Tree>())
