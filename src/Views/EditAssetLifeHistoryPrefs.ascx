@@ -4,10 +4,10 @@
 <welririx:CheckBox id="_cbRecentServiceRequests" runat="server" />
 <welririx:CheckBox id="_cbRecentInspections" runat="server" />
 <welririx:Grid id="AssetLifeHistoryPrefGrid" runat="server">
-	<welririx:GridColumn runat="server" Name="gcKey" />
-	<welririx:GridColumn runat="server" Name="gcID" />
-	<welririx:GridColumn runat="server" Name="gcItem" />
-	<welririx:GridColumn runat="server" Name="gcDisplay" />
+	<welririx:GridColumn runat="server" ID="gcKey" />
+	<welririx:GridColumn runat="server" ID="gcID" />
+	<welririx:GridColumn runat="server" ID="gcItem" />
+	<welririx:GridColumn runat="server" ID="gcDisplay" />
 </welririx:Grid>
 <welririx:CheckBox id="CheckBox1" runat="server" />
 <welririx:CheckBox id="CheckBox2" runat="server" />

@@ -1,4 +1,4 @@
-// Stand-in for the Welririx host: the work management product's to-do list of work orders and its backlog preference pane.
+// Stand-in for the Welririx host: the work management product's to-do list of work orders.
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -16,8 +16,8 @@ namespace Welririx.WorkManagement
 	/// </summary>
 	public class WorkOrderToDoListApplet : ChildVisualApplet
 	{
-		internal const string DaysAheadKey = "WorkOrderBacklog.DaysAhead";
-		internal const int DefaultDaysAhead = 30;
+		public const string DaysAheadKey = "WorkOrderBacklog.DaysAhead";
+		public const int DefaultDaysAhead = 30;
 
 		public Result InitView(bool contained)
 		{
@@ -136,53 +136,6 @@ namespace Welririx.WorkManagement
 			return SampleDatabase.Select("SELECT WorkOrderKey, WorkOrderID, Description, Status, Priority, DateDue FROM WorkOrder "
 				+ "WHERE Status <> 'Completed' AND DateDue <= @last ORDER BY DateDue",
 				new Dictionary<string, object> { { "last", DateTime.Today.AddDays(days == null ? DefaultDaysAhead : Convert.ToInt32(days)) } });
-		}
-	}
-
-	/// <summary>
-	/// The custom preference pane of the work order backlog: how many days ahead the to-do list looks. It shows its
-	/// edit box in the preferences dialog's container and hands the value on through StorePreferences.
-	/// </summary>
-	public class BacklogPrefsApplet : ContainedVisualApplet
-	{
-		private const string ContainerId = "UserControlContainer1";
-		private const string DaysAheadId = "ebBacklogDaysAhead";
-
-		public Result InitView(object itemConfig, Dictionary<string, object> values)
-		{
-			Result res = Result.Success;
-			System.Web.UI.Control container = FindControl(ContainerId) as System.Web.UI.Control;
-			if (container == null)
-			{
-				res += new Result(this, 2006, ResultSeverity.Error, "There is no container " + ContainerId + ".");
-			}
-			else
-			{
-				object days;
-				if (values == null || !values.TryGetValue(WorkOrderToDoListApplet.DaysAheadKey, out days))
-				{
-					days = CurrentUser.Preferences.Get(WorkOrderToDoListApplet.DaysAheadKey) ?? WorkOrderToDoListApplet.DefaultDaysAhead;
-				}
-				EditBox daysAhead = new EditBox();
-				daysAhead.ID = DaysAheadId;
-				daysAhead.DataType = "int";
-				((IValueControl)daysAhead).Value = Convert.ToString(days);
-				container.Controls.Clear();
-				container.Controls.Add(daysAhead);
-			}
-			return res;
-		}
-
-		/// <summary>
-		/// Puts the pane's values into the preference values of the dialog.
-		/// </summary>
-		public virtual void StorePreferences(Dictionary<string, object> values)
-		{
-			object days = GetControlValueContaining(DaysAheadId);
-			if (days != null)
-			{
-				values[WorkOrderToDoListApplet.DaysAheadKey] = days;
-			}
 		}
 	}
 }

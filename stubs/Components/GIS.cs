@@ -387,7 +387,7 @@ namespace Welririx.GIS
 	}
 
 	/// <summary>
-	/// All map queries, system and user ones.
+	/// All map queries, system and user ones, three a page.
 	/// </summary>
 	internal class MapQueryCollection : ComponentCollection, IMapQueryCollection
 	{
@@ -408,7 +408,7 @@ namespace Welririx.GIS
 			Result res = Result.Success;
 			if (pager == null)
 			{
-				pager = new DataTablePager("SELECT MapQueryKey, Name, Description, QueryType, MapSymbol, IsSystem FROM MapQuery ORDER BY Name", null, 0);
+				pager = new DataTablePager("SELECT MapQueryKey, Name, Description, QueryType, MapSymbol, IsSystem FROM MapQuery ORDER BY Name", null, 3);
 			}
 			try
 			{

@@ -65,12 +65,17 @@ namespace Welririx.Core.Data.Paging
 		}
 
 		/// <summary>
-		/// Reads the first page again; columns added to the table are kept.
+		/// The page read, from 0; the browser's paging sets it.
+		/// </summary>
+		internal int PageIndex { get; set; }
+
+		/// <summary>
+		/// Reads the current page again; columns added to the table are kept.
 		/// </summary>
 		public void RefreshPage()
 		{
 			Rows.Clear();
-			SampleDatabase.Fill(this, m_PageSize > 0 ? "SELECT * FROM (" + m_Sql + ") LIMIT " + m_PageSize : m_Sql, m_Parameters);
+			SampleDatabase.Fill(this, m_PageSize > 0 ? "SELECT * FROM (" + m_Sql + ") LIMIT " + m_PageSize + " OFFSET " + PageIndex * m_PageSize : m_Sql, m_Parameters);
 			if (AfterPage != null)
 			{
 				AfterPage(this, new PagerEventArgs(this));

@@ -44,7 +44,7 @@ namespace Welririx.UI.Web.Controls
 		public override string ToString()
 		{
 			return "Dashboard " + ID + " \"" + m_Config.Title + "\" refresh " + RefreshRate
-				+ (m_Panels == null ? "" : " panels: " + string.Join("; ", m_Panels));
+				+ (m_Panels == null ? "" : " panels: " + string.Join("; ", m_Panels)) + (Width.IsEmpty ? "" : " width " + Width);
 		}
 	}
 }

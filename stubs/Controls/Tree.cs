@@ -57,6 +57,19 @@ namespace Welririx.UI.Web.Controls
 			get { return false; }
 		}
 
+		/// <summary>
+		/// Nodes written in the markup are children of the root node.
+		/// </summary>
+		protected override void AddParsedSubObject(object obj)
+		{
+			if (obj is TreeNodeWeb)
+			{
+				m_RootNode.Children.Add((TreeNodeWeb)obj);
+				return;
+			}
+			base.AddParsedSubObject(obj);
+		}
+
 		public override string ToString()
 		{
 			return "Tree " + ID + " nodes [" + string.Join("; ", m_RootNode.ShownChildren.Select(n => n.ToString())) + "] " + m_State;
@@ -127,7 +140,7 @@ namespace Welririx.UI.Web.Controls
 		}
 
 		/// <summary>
-		/// id "text", then its check state, [+] when it may have children to load, and its children in braces.
+		/// id "text", then its check state, its menu, [+] when it may have children to load, and its children in braces.
 		/// </summary>
 		public override string ToString()
 		{
@@ -135,6 +148,10 @@ namespace Welririx.UI.Web.Controls
 			if (HasCheckBox)
 			{
 				text += " " + CheckedState;
+			}
+			if (m_ContextMenu.Count > 0)
+			{
+				text += " menu [" + string.Join("; ", m_ContextMenu.Select(m => m.ToString())) + "]";
 			}
 			if (m_Children.Count > 0)
 			{

@@ -60,6 +60,11 @@ namespace Welririx.UI.Web
 		private static readonly Dictionary<Control, Dictionary<string, string>> s_Attributes = new Dictionary<Control, Dictionary<string, string>>();
 		private static List<object> s_Sent = new List<object>();
 		private static Welririx.UI.Web.Controls.Page s_Shell;
+
+		/// <summary>
+		/// The controls whose value an applet set in this event: the browser is sent that value, not the component's.
+		/// </summary>
+		internal static readonly HashSet<Control> SetByApplets = new HashSet<Control>();
 		private static int s_NextId;
 
 		/// <summary>
@@ -80,9 +85,10 @@ namespace Welririx.UI.Web
 		}
 
 		/// <summary>
-		/// Starts a new run: a new session, no applets, the sample data and preferences as shipped, the stand-in user signed in.
+		/// Starts a new run: a new session, no applets, the sample data and preferences as shipped, the stand-in user
+		/// (of HostData/user.xml, or of the settings file given) signed in.
 		/// </summary>
-		public static void Start()
+		public static void Start(string userFile = null)
 		{
 			Welririx.Core.Prefs.UserPreferences.s_Users.Clear();
 			MyWelririxItemUserConfigCollection.s_Saved.Clear();
@@ -97,7 +103,7 @@ namespace Welririx.UI.Web
 			SessionStateUtility.AddHttpSessionStateToContext(context, container);
 			Session = context.Session;
 			s_Shell = new Welririx.UI.Web.Controls.Page();
-			CurrentUser = User.SignIn(Path.Combine(BaseDirectory, "HostData", "user.xml"));
+			CurrentUser = User.SignIn(userFile ?? Path.Combine(BaseDirectory, "HostData", "user.xml"));
 		}
 
 		#region Browser events
@@ -119,7 +125,7 @@ namespace Welririx.UI.Web
 				case "open":
 					return Run(() => Open(rest[0], rest.Skip(1).ToArray()));
 				case "to":
-					return Run(() => Event(s_Records.LastOrDefault(r => r.Moniker == rest[0]), rest[1], rest.Skip(2).ToArray()));
+					return Run(() => Event(s_Records.LastOrDefault(r => r.Moniker == rest[0]) ?? Contained(rest[0]), rest[1], rest.Skip(2).ToArray()));
 				case "set":
 					return Run(() => SetValue(FindControl(CurrentPage, rest[0], true), rest[1]));
 				case "check":
@@ -129,6 +135,7 @@ namespace Welririx.UI.Web
 				case "row":
 				case "edit":
 				case "delete":
+				case "page":
 					return Run(() => GridEvent(verb, rest));
 				case "show":
 					return new List<string> { Show() };
@@ -143,6 +150,7 @@ namespace Welririx.UI.Web
 			s_Sent = new List<object>();
 			s_Live.Clear();
 			s_PendingLoad.Clear();
+			SetByApplets.Clear();
 			Result res;
 			try
 			{
@@ -211,6 +219,15 @@ namespace Welririx.UI.Web
 			return CallRule(record, rule, args);
 		}
 
+		/// <summary>
+		/// A contained applet of the page on top that has not run yet (as a page holds a sample pane): a new child of the page's applet.
+		/// </summary>
+		private static AppletRecord Contained(string moniker)
+		{
+			AppletRecord owner = s_Records.LastOrDefault(r => r.View == CurrentPage);
+			return owner == null || FindType(moniker) == null ? null : NewRecord(moniker, owner, null, null);
+		}
+
 		private static Result TreeEvent(string verb, string treeId, string nodeId)
 		{
 			TreeSelectionState state = ValueOf(FindControl(CurrentPage, treeId, true)) as TreeSelectionState;
@@ -246,6 +263,12 @@ namespace Welririx.UI.Web
 			{
 				grid.State.EditRowAt(row, args[2], args[3]);
 			}
+			else if (verb == "page")
+			{
+				grid.State.DataTablePager.PageIndex = row;
+				grid.State.DataTablePager.RefreshPage();
+				return grid.State.Refresh();
+			}
 			else
 			{
 				grid.State.DeleteRowAt(row);
@@ -257,7 +280,7 @@ namespace Welririx.UI.Web
 		#region Applets
 		internal static Type FindType(string name)
 		{
-			foreach (string assembly in new[] { "Welririx.MyWelririx" })
+			foreach (string assembly in new[] { "Welririx.MyWelririx", "Welririx.WorkManagement" })
 			{
 				try { Assembly.Load(assembly); } catch (IOException) { }
 			}
@@ -281,6 +304,14 @@ namespace Welririx.UI.Web
 		internal static AppletRecord FindRecord(string id)
 		{
 			return s_Records.FirstOrDefault(r => r.Id == id);
+		}
+
+		/// <summary>
+		/// The latest instance of a moniker, or null.
+		/// </summary>
+		internal static AppletRecord FindLast(string moniker)
+		{
+			return s_Records.LastOrDefault(r => r.Moniker == moniker);
 		}
 
 		internal static IEnumerable<AppletRecord> Children(AppletRecord record)
@@ -573,10 +604,10 @@ namespace Welririx.UI.Web
 			}
 			if (!s_Attributes.ContainsKey(control))
 			{
-				s_Attributes[control] = new Dictionary<string, string>();
+				s_Attributes[control] = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 			}
 			s_Attributes[control][attribute] = value;
-			PropertyInfo property = control.GetType().GetProperty(attribute);
+			PropertyInfo property = control.GetType().GetProperty(attribute, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
 			if (property != null && property.CanWrite)
 			{
 				ViewLoader.SetProperty(control, attribute, value);
@@ -632,14 +663,14 @@ namespace Welririx.UI.Web
 		}
 
 		/// <summary>
-		/// Shows the components' values in their bound controls.
+		/// Shows the components' values in their bound controls (but for those an applet set in this event).
 		/// </summary>
 		private static void BindOut(VisualApplet applet)
 		{
 			foreach (KeyValuePair<Control, string> binding in Bound(applet))
 			{
 				object component = applet.CompList.GetByID(binding.Value.Split('.')[0]);
-				if (component != null)
+				if (component != null && !SetByApplets.Contains(binding.Key))
 				{
 					object value = Property(component, binding.Value.Split('.')[1]).GetValue(component, null);
 					SetValue(binding.Key, value is bool || value == null ? value : Convert.ToString(value));

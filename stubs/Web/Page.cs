@@ -45,7 +45,7 @@ namespace Welririx.UI.Web.Controls
 		/// </summary>
 		public Result AddCommand(object command)
 		{
-			return Host.Send(command.ToString());
+			return Host.Send(command);
 		}
 	}
 

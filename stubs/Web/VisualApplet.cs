@@ -206,11 +206,12 @@ namespace Welririx.UI.Web
 		}
 
 		/// <summary>
-		/// Gets the instance that a context names, its state restored; it is saved with the others at the end of the event.
+		/// Gets the instance that a context names (naming none, the latest of its moniker), its state restored; it is
+		/// saved with the others at the end of the event.
 		/// </summary>
 		public static Result GetAppletInstance(out VisualApplet applet, VisualContext context)
 		{
-			AppletRecord record = Host.FindRecord(context.InstanceId as string);
+			AppletRecord record = context.InstanceId == null ? Host.FindLast(context.Moniker) : Host.FindRecord(context.InstanceId as string);
 			applet = record == null ? null : Host.Instance(record, context);
 			return applet == null ? new Result(1, ResultSeverity.Error, "No applet instance " + context.InstanceId) : Result.Success;
 		}
@@ -342,7 +343,9 @@ namespace Welririx.UI.Web
 
 		public Result SetControlValueContaining(string id, object value)
 		{
-			return Host.SetValue(Host.FindControl(Page, id, true), value);
+			System.Web.UI.Control control = Host.FindControl(Page, id, true);
+			Host.SetByApplets.Add(control);
+			return Host.SetValue(control, value);
 		}
 
 		public void SetControlAttribute(string id, string attribute, string value)
