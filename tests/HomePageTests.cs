@@ -20,7 +20,7 @@ namespace Welririx.MyWelririx.Tests
 
 			Assert.Contains("View MyWelririxPage.aspx", sent);
 			Assert.Contains("title \"My Welririx\"", page);
-			Assert.Contains("Dashboard dbbacklog", page);
+			Assert.Contains("Dashboard dbbacklog \"Work Order Backlog\" refresh 60 panels: Status (OpenOrders, Overdue); Assets (ByAsset) width", page);
 			Assert.Contains("Button actionmywork", page);
 			Assert.Contains("Grid gridmywork 4 rows", page);
 			Assert.Contains("<IFRAME class='DashboardIFrame' src='http://www.example.com/news'", page);

@@ -1,5 +1,4 @@
 // Stand-in for the Welririx host: the framework's dashboard control, showing the panels and gauges of a dashboard.
-using System.Collections.Generic;
 using System.Linq;
 using System.Web.UI;
 using System.Web.UI.WebControls;
@@ -13,7 +12,6 @@ namespace Welririx.UI.Web.Controls
 	public class Dashboard : WebControl
 	{
 		private readonly DashboardUserConfig m_Config;
-		private List<string> m_Panels;
 
 		public Dashboard(DashboardUserConfig config)
 			: base(HtmlTextWriterTag.Div)
@@ -27,24 +25,18 @@ namespace Welririx.UI.Web.Controls
 		public bool SupressAlerts { get; set; }
 
 		/// <summary>
-		/// Loads the shown panels and their gauges from the dashboard's configuration into the control.
+		/// Loads the dashboard's configuration into the control; this stand-in reads it when it is shown.
 		/// </summary>
 		public void LoadConfig()
 		{
-			m_Panels = new List<string>();
-			foreach (DashboardPanelUserConfig panel in m_Config.UserPanelConfigs)
-			{
-				if (panel.Show)
-				{
-					m_Panels.Add(panel.PanelId + " (" + string.Join(", ", panel.UserGaugeConfigs.Cast<DashboardGaugeUserConfig>().Select(g => g.GaugeId)) + ")");
-				}
-			}
 		}
 
 		public override string ToString()
 		{
 			return "Dashboard " + ID + " \"" + m_Config.Title + "\" refresh " + RefreshRate
-				+ (m_Panels == null ? "" : " panels: " + string.Join("; ", m_Panels)) + (Width.IsEmpty ? "" : " width " + Width);
+				+ " panels: " + string.Join("; ", m_Config.UserPanelConfigs.Cast<DashboardPanelUserConfig>().Where(p => p.Show)
+					.Select(p => p.PanelId + " (" + string.Join(", ", p.UserGaugeConfigs.Cast<DashboardGaugeUserConfig>().Select(g => g.GaugeId)) + ")"))
+				+ (Width.IsEmpty ? "" : " width " + Width);
 		}
 	}
 }
