@@ -179,7 +179,7 @@ namespace Welririx.UI.Web
 			catch (Exception ex)
 			{
 				Exception inner = ex is TargetInvocationException && ex.InnerException != null ? ex.InnerException : ex;
-				res = new Result(99, ResultSeverity.EXCEPTION, inner.GetType().Name + ": " + inner.Message + (Environment.GetEnvironmentVariable("WTRACE") != null ? inner.StackTrace : ""));
+				res = new Result(99, ResultSeverity.EXCEPTION, inner.GetType().Name + ": " + inner.Message);
 			}
 			if (res != null && !res.IsSuccess)
 			{
