@@ -29,7 +29,6 @@ namespace Welririx.UI.Web
 		public string ContainerId;
 		public Welririx.UI.Web.Controls.Page View;
 		public bool Loaded;
-		public bool IsClean;
 		public ComponentList Components;
 
 		public Dictionary<string, object> State

@@ -137,9 +137,12 @@ namespace Welririx.UI.Web
 			get { return new ControlPreferenceService(CurrentUser.Preferences); }
 		}
 
+		/// <summary>
+		/// Tells the browser whether the page has unsaved changes; nothing on this host reads it.
+		/// </summary>
 		public bool IsClean
 		{
-			set { Record.IsClean = value; }
+			set { }
 		}
 		#endregion
 
