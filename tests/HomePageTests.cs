@@ -24,9 +24,9 @@ namespace Welririx.MyWelririx.Tests
 			Assert.Contains("Button actionmywork", page);
 			Assert.Contains("Grid gridmywork 4 rows", page);
 			Assert.Contains("<IFRAME class='DashboardIFrame' src='http://www.example.com/news'", page);
+			Assert.Contains("<IFRAME class='DashboardIFrame' src='/Welririx/docs/procedures.html'", page);
 			Assert.Contains("makeElementDraggable (getControl('welririxItemnews')", sent);
 			Assert.DoesNotContain("Capital Projects", page);
-			Assert.DoesNotContain("CmdHideSignOutButton", sent);
 		}
 
 		[Fact]
@@ -45,9 +45,10 @@ namespace Welririx.MyWelririx.Tests
 		[Fact]
 		public void SignInThroughSsoHidesTheSignOutButton()
 		{
-			Host.Session["LoggedInUsingSSO"] = true;
-
 			Assert.Contains("CmdHideSignOutButton()", Send(Open));
+
+			Host.Session["LoggedInUsingSSO"] = false;
+			Assert.DoesNotContain("CmdHideSignOutButton()", Send(Open));
 		}
 
 		[Fact]
@@ -160,11 +161,18 @@ namespace Welririx.MyWelririx.Tests
 		[Fact]
 		public void SavedControlPreferencesSendTheModuleSettingsCommand()
 		{
-			Host.CurrentUser.Preferences.Set("300", "Control.MyWelririxPage.aspx.welririxItembacklog");
-			Host.CurrentUser.Preferences.Save();
-
 			Assert.Contains("CmdAddModuleSettingsCommands()", Send(Open));
 			Assert.Contains("View MyWelririxPage.aspx", Send("RefreshMyWelririxItems"));
+		}
+
+		[Fact]
+		public void AFailedEventDoesNotJamTheEventsAfterIt()
+		{
+			Send(Open);
+
+			Assert.Contains("Failed: EXCEPTION 99: NullReferenceException", Send("OpenPreferences nosuch"));
+			Assert.Contains("On top: MyWelririxPage.aspx", Send("evt_Cancel"));
+			Assert.Contains("View MyWelririxPage.aspx", Send(Open));
 		}
 	}
 }

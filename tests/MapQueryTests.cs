@@ -122,8 +122,8 @@ namespace Welririx.MyWelririx.Tests
 			string duplicate = Send("OnSaveQuery");
 			Assert.Contains("ValidationMessage(ebName, A map query with this name already exists.)", duplicate);
 			Assert.DoesNotContain(Closed, duplicate);
-			Assert.Contains(Closed, Send("set ebName Mine", "OnSaveQuery"));
-			Assert.Contains("(3, Mine, Work orders assigned to me", Send("page gdMyQueries 1", "show"));
+			Assert.Contains(Closed, Send("set ebName Mine", "set ebDescription \"\"", "OnSaveQuery"));
+			Assert.Contains("(3, Mine, , SQLQuery", Send("page gdMyQueries 1", "show"));
 		}
 
 		[Fact]

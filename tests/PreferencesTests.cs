@@ -114,6 +114,22 @@ namespace Welririx.MyWelririx.Tests
 		}
 
 		[Fact]
+		public void UntickingADashboardHidesItAndTickingBringsItBack()
+		{
+			Send(Home, "CloseDashboard backlog", "OpenMyWelririxPrefs");
+			Expand("MyWelririxItemPreferences");
+			Assert.Contains("UserItem|backlog \"Work Order Backlog\" LeaningTowardUnchecked", Expand("ItemFamily|Operations"));
+			Send("check PreferencesTree UserItem|backlog", "evt_Apply", Home);
+			Assert.Contains("welririxItembacklog", Send("show"));
+
+			Send("OpenMyWelririxPrefs");
+			Expand("MyWelririxItemPreferences");
+			Expand("ItemFamily|Operations");
+			Send("uncheck PreferencesTree UserItem|backlog", "evt_Apply", Home);
+			Assert.DoesNotContain("welririxItembacklog", Send("show"));
+		}
+
+		[Fact]
 		public void ApplySavesThePanesAndCloses()
 		{
 			OpenDialog();
@@ -206,6 +222,18 @@ namespace Welririx.MyWelririx.Tests
 		}
 
 		[Fact]
+		public void ANewOrderOfTheAssetLifeHistoryOutlivesApply()
+		{
+			OpenDialog();
+			Select("AssetLifeHistoryPreferences");
+			Send("edit AssetLifeHistoryPrefGrid 11 gcKey 2", "OnUpdateAssetLHPrefGrid AssetLifeHistoryPrefGrid", "evt_Apply", "OpenMyWelririxPrefs");
+
+			Select("AssetLifeHistoryPreferences");
+
+			Assert.Contains("2 (2, UsageAreaHistory, Usage Area History, Expanded)", Send("show"));
+		}
+
+		[Fact]
 		public void DashboardPreferencesEditOneDashboard()
 		{
 			Send(Home);
@@ -265,7 +293,9 @@ namespace Welririx.MyWelririx.Tests
 		{
 			OpenDialog();
 			Select(node);
-			Send("row " + grid + " 0", "row " + grid + " 2", "evt_Apply", "OpenMyWelririxPrefs");
+			Send("row " + grid + " 0", "row " + grid + " 2");
+			Select("GeneralPreferences");
+			Send("evt_Apply", "OpenMyWelririxPrefs");
 
 			Select(node);
 

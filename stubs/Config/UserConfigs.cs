@@ -80,7 +80,7 @@ namespace Welririx.UI.Web.Controls
 		}
 
 		public string Title { get; set; }
-		public bool Show { get; set; }
+		public virtual bool Show { get; set; }
 		public int DisplayOrder { get; set; }
 		public int RefreshRate { get; set; }
 		public int Width { get; set; }
@@ -155,6 +155,34 @@ namespace Welririx.UI.Web.Controls
 		}
 
 		public DashboardPanelUserConfigCollection UserPanelConfigs { get; private set; }
+
+		/// <summary>
+		/// Whether any panel shows. Setting the other value shows or hides every panel; setting the value it has changes nothing.
+		/// </summary>
+		public override bool Show
+		{
+			get
+			{
+				foreach (DashboardPanelUserConfig panel in UserPanelConfigs)
+				{
+					if (panel.Show)
+					{
+						return true;
+					}
+				}
+				return false;
+			}
+			set
+			{
+				if (value != Show)
+				{
+					foreach (DashboardPanelUserConfig panel in UserPanelConfigs)
+					{
+						panel.Show = value;
+					}
+				}
+			}
+		}
 
 		internal override MyWelririxItemUserConfig Copy()
 		{

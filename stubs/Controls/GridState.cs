@@ -222,6 +222,15 @@ namespace Welririx.UI.Web.Controls
 			return res;
 		}
 
+		/// <summary>
+		/// The browser posts the grid as the user sees it: once an event is handled, the user's changes are in the data.
+		/// </summary>
+		internal void KeepPostedEdits()
+		{
+			SynchronizeDataView(null);
+			m_UpdatedRows.Clear();
+		}
+
 		#region What the browser reports
 		/// <summary>
 		/// The user clicked the row at that index of the rows shown: with MultiSelect it joins the selection (or

@@ -39,7 +39,8 @@ namespace Welririx.Core.Security
 
 		/// <summary>
 		/// Signs in the user of the settings file: &lt;user name=".."&gt; with &lt;employee id=".." name=".."/&gt; and
-		/// one &lt;access id=".."/&gt; per access id granted.
+		/// one &lt;access id=".."/&gt; per access id granted; sso="true" when the user signed in by single sign-on, and one
+		/// &lt;preference key=".." value=".."/&gt; per stored preference.
 		/// </summary>
 		public static User SignIn(string settingsFile)
 		{
@@ -57,10 +58,21 @@ namespace Welririx.Core.Security
 			{
 				user.m_GrantedAccess.Add(int.Parse(access.GetAttribute("id"), CultureInfo.InvariantCulture));
 			}
+			user.LoggedInUsingSSO = root.GetAttribute("sso") == "true";
+			foreach (XmlElement preference in root.SelectNodes("preference"))
+			{
+				user.Preferences.Set(preference.GetAttribute("value"), preference.GetAttribute("key"));
+			}
+			user.Preferences.Save();
 			return user;
 		}
 
 		public string UserName { get; private set; }
+
+		/// <summary>
+		/// Whether the user signed in by single sign-on.
+		/// </summary>
+		public bool LoggedInUsingSSO { get; private set; }
 
 		/// <summary>
 		/// The employee the user is, or null.

@@ -8,6 +8,7 @@ using System.Reflection;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Web;
+using System.Web.Hosting;
 using System.Web.SessionState;
 using System.Web.UI;
 using Welririx.Core;
@@ -73,6 +74,11 @@ namespace Welririx.UI.Web
 
 		public static HttpSessionState Session { get; private set; }
 
+		/// <summary>
+		/// The request of the run, with the application path the view pages answer.
+		/// </summary>
+		internal static HttpRequest Request { get; private set; }
+
 		public static User CurrentUser { get; private set; }
 
 		/// <summary>
@@ -98,11 +104,13 @@ namespace Welririx.UI.Web
 			ViewLoader.Bindings.Clear();
 			HttpSessionStateContainer container = new HttpSessionStateContainer("welririx", new SessionStateItemCollection(),
 				new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false);
-			HttpContext context = new HttpContext(new HttpRequest("", "http://localhost/", ""), new HttpResponse(TextWriter.Null));
+			HttpContext context = new HttpContext(new SimpleWorkerRequest("/Welririx", BaseDirectory, "", "", TextWriter.Null));
 			SessionStateUtility.AddHttpSessionStateToContext(context, container);
 			Session = context.Session;
+			Request = context.Request;
 			s_Shell = new Welririx.UI.Web.Controls.Page();
 			CurrentUser = User.SignIn(userFile ?? Path.Combine(BaseDirectory, "HostData", "user.xml"));
+			Session["LoggedInUsingSSO"] = CurrentUser.LoggedInUsingSSO;
 		}
 
 		#region Browser events
@@ -150,6 +158,7 @@ namespace Welririx.UI.Web
 			s_Live.Clear();
 			s_PendingLoad.Clear();
 			SetByApplets.Clear();
+			List<AppletRecord> before = s_Records.ToList();
 			Result res;
 			try
 			{
@@ -168,17 +177,18 @@ namespace Welririx.UI.Web
 						}
 					}
 				}
-				foreach (VisualApplet applet in s_Live.Values.Where(a => s_Records.Contains(a.Record)).ToList())
-				{
-					BindOut(applet);
-					applet.CallSave();
-					applet.Record.Components = applet.CompList;
-				}
+				SaveStates();
 			}
 			catch (Exception ex)
 			{
 				Exception inner = ex is TargetInvocationException && ex.InnerException != null ? ex.InnerException : ex;
 				res = new Result(99, ResultSeverity.EXCEPTION, inner.GetType().Name + ": " + inner.Message);
+				// The applets that ran before the event keep the state they had; those that it started keep what they have.
+				foreach (AppletRecord record in before)
+				{
+					s_Live.Remove(record.Id);
+				}
+				SaveStates();
 			}
 			if (res != null && !res.IsSuccess)
 			{
@@ -187,6 +197,19 @@ namespace Welririx.UI.Web
 			string top = CurrentPage.ViewPage as string;
 			s_Sent.Add("On top: " + (top ?? "(nothing)") + (top != null && s_Titles.ContainsKey(top) ? " \"" + s_Titles[top] + "\"" : ""));
 			return s_Sent.Select(Convert.ToString).ToList();
+		}
+
+		/// <summary>
+		/// Saves the state of the applets at work that are still open, and shows their components in their controls.
+		/// </summary>
+		private static void SaveStates()
+		{
+			foreach (VisualApplet applet in s_Live.Values.Where(a => s_Records.Contains(a.Record)).ToList())
+			{
+				BindOut(applet);
+				applet.CallSave();
+				applet.Record.Components = applet.CompList;
+			}
 		}
 
 		/// <summary>
@@ -215,7 +238,12 @@ namespace Welririx.UI.Web
 			VisualContext context = new VisualContext(args.FirstOrDefault(), PageOf(record), null, record.Id, record.Moniker, null);
 			VisualApplet applet = Instance(record, context);
 			BindIn(applet);
-			return CallRule(record, rule, args);
+			Result res = CallRule(record, rule, args);
+			foreach (Grid grid in s_Windows.SelectMany(Descendants).OfType<Grid>())
+			{
+				grid.State.KeepPostedEdits();
+			}
+			return res;
 		}
 
 		/// <summary>
@@ -639,7 +667,8 @@ namespace Welririx.UI.Web
 		}
 
 		/// <summary>
-		/// Moves the values of bound controls into their components, as the browser posts them.
+		/// Moves the values of bound controls into their components, as the browser posts them; an emptied control empties
+		/// its property, unless the property cannot be null.
 		/// </summary>
 		private static void BindIn(VisualApplet applet)
 		{
@@ -647,14 +676,14 @@ namespace Welririx.UI.Web
 			{
 				object component = applet.CompList.GetByID(binding.Value.Split('.')[0]);
 				object value = ValueOf(binding.Key);
-				if (component != null && value != null)
+				if (component != null)
 				{
 					PropertyInfo property = Property(component, binding.Value.Split('.')[1]);
-					if (!property.CanWrite)
+					if (!property.CanWrite || (value == null && property.PropertyType.IsValueType && Nullable.GetUnderlyingType(property.PropertyType) == null))
 					{
 						continue;
 					}
-					object converted = property.PropertyType.IsInstanceOfType(value) ? value
+					object converted = value == null || property.PropertyType.IsInstanceOfType(value) ? value
 						: System.ComponentModel.TypeDescriptor.GetConverter(property.PropertyType).ConvertFromInvariantString(Convert.ToString(value));
 					property.SetValue(component, converted, null);
 				}

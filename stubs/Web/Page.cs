@@ -1,6 +1,7 @@
 // Stand-in for the Welririx host: the framework's page, the base of the module's .aspx code-behind, and the
 // container that contained views are swapped into.
 using System;
+using System.Reflection;
 using System.Web.SessionState;
 using Welririx.Core;
 
@@ -11,8 +12,12 @@ namespace Welririx.UI.Web.Controls
 	/// </summary>
 	public class Page : System.Web.UI.Page
 	{
+		/// <summary>
+		/// A page that answers Request with the request of the run.
+		/// </summary>
 		public Page()
 		{
+			typeof(System.Web.UI.Page).GetField("_request", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(this, Host.Request);
 		}
 
 		/// <summary>

@@ -1806,9 +1806,9 @@ namespace Welririx.MyWelririx
                 {
                     prefs = prefs + grow.Cells[0].Value.ToString() + ";";
                 }
+                _WorkOrderApprovalPreferences.SelectedLevels = prefs;
             }
 
-            _WorkOrderApprovalPreferences.SelectedLevels = prefs;
             return Result.Success;
         }
 
@@ -1823,9 +1823,9 @@ namespace Welririx.MyWelririx
                 {
                     prefs = prefs + grow.Cells[0].Value.ToString() + ";";
                 }
+                _InventoryApprovalPreferences.SelectedLevels = prefs;
             }
 
-            _InventoryApprovalPreferences.SelectedLevels = prefs;
             return Result.Success;
         }
 
