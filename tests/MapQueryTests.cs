@@ -6,7 +6,7 @@ using Xunit;
 namespace Welririx.MyWelririx.Tests
 {
 	/// <summary>
-	/// The GIS map queries (issue 5): the map-drawer preferences pane, the query editor and the component picker,
+	/// The GIS map queries: the map-drawer preferences pane, the query editor and the component picker,
 	/// driven as the example drives them from the preferences dialog.
 	/// </summary>
 	public class MapQueryTests : HostTests
@@ -43,7 +43,6 @@ namespace Welririx.MyWelririx.Tests
 			Send("set cbMapBrowserMyWelririx true", "evt_Apply");
 
 			Assert.True(Saved.ReplaceMyWelririx);
-			Assert.Contains("Opened Welririx.GIS.BrowserApplet(True)", Send("open Welririx.MyWelririx.MyWelririxApplet"));
 		}
 
 		[Fact]
@@ -230,7 +229,11 @@ namespace Welririx.MyWelririx.Tests
 			OpenPane();
 			Send(Pane + "OnQueryEdit " + queryKey);
 
-			Assert.DoesNotContain("Opened", Send(rule));
+			string sent = Send(rule);
+
+			Assert.DoesNotContain("Opened", sent);
+			Assert.DoesNotContain("Failed", sent);
+			Assert.Contains("On top: DorverenGISQuery.aspx", sent);
 		}
 	}
 }

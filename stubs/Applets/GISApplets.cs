@@ -15,7 +15,6 @@ namespace Welririx.GIS
 		public Result InitView(bool showCloseButton)
 		{
 			Result res = Result.Success;
-			SaveStateValue("ShowCloseButton", showCloseButton);
 			res += OpenMessageBox("Map browser (stand-in) opened" + (showCloseButton ? " with a close button" : ""), CmdShowMessageBox.MessageBoxType.Information);
 			return res;
 		}
@@ -42,7 +41,6 @@ namespace Welririx.GIS
 			Result res = Result.Success;
 			int count = rows.Tables.Count == 0 ? 0 : rows.Tables[0].Rows.Count;
 			SaveStateValue(RowsState, count);
-			SaveStateValue("MapDrawerMoniker", mapDrawerMoniker);
 			res += OpenMessageBox("Main map (stand-in): drawing " + count + " rows with " + mapDrawerMoniker, CmdShowMessageBox.MessageBoxType.Information);
 			return res;
 		}

@@ -18,7 +18,6 @@ namespace Welririx.Core.Reporting
 		public Result InitView(bool selectMode)
 		{
 			Result res = Result.Success;
-			SaveStateValue("SelectMode", selectMode);
 			res += OpenMessageBox("Ad hoc report popup (stand-in), pick with OnSelect <key>: "
 				+ List("SELECT ReportKey, ReportName FROM AdHocReport ORDER BY ReportKey", null), CmdShowMessageBox.MessageBoxType.Information);
 			return res;
@@ -108,8 +107,6 @@ namespace Welririx.Core.Reporting
 		public Result InitView(int reportKey, bool preview)
 		{
 			Result res = Result.Success;
-			SaveStateValue("ReportKey", reportKey);
-			SaveStateValue("Preview", preview);
 			AdhocReport report = new AdhocReport(CurrentUser);
 			report.ReportKey = reportKey;
 			res += report.LoadByKey();

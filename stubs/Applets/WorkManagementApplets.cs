@@ -21,7 +21,6 @@ namespace Welririx.WorkManagement
 
 		public Result InitView(bool contained)
 		{
-			SaveStateValue("Contained", contained);
 			return Result.Success;
 		}
 
@@ -60,7 +59,6 @@ namespace Welririx.WorkManagement
 		/// </summary>
 		public Result InitializeToDoListGrid(Grid grid, User user, string configName)
 		{
-			SaveStateValue("ConfigName", configName);
 			return InitializeToDoListGrid(grid, user);
 		}
 

@@ -172,11 +172,6 @@ namespace Welririx.UI.Web.Controls
 			Information,
 			Error
 		}
-
-		public CmdShowMessageBox(string message, MessageBoxType type = MessageBoxType.OK)
-			: base(type, message)
-		{
-		}
 	}
 
 	public class CmdTreeReplaceNode : BrowserCommand

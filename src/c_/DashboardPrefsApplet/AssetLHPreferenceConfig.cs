@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Linq;
 using Welririx.Core;
 using Welririx.Core.Prefs;
 using Welririx.Core.Security;
@@ -9,9 +8,9 @@ using Welririx.Core.Security;
 namespace Welririx.MyWelririx.Baa
 {
 	/// <summary>
-	/// The history items of the asset life history, in the user's order, each with its display options and the one
-	/// the user chose. The items and their options are a fixed list; the order and the choice come from the user's
-	/// preferences, where each item is kept as "order;ID;option" (the default: its place in the list, "Expanded").
+	/// The history items of the asset life history, in the user's order, each with its display options. The items and
+	/// their options are a fixed list; the order comes from the user's preferences, where each item is kept as
+	/// "order;ID;option" (the default: its place in the list, "Expanded").
 	/// </summary>
 	public class AssetLHPreferenceConfig
 	{
@@ -21,7 +20,7 @@ namespace Welririx.MyWelririx.Baa
 		/// <summary>
 		/// The history items (ID, name), in their default order.
 		/// </summary>
-		private static readonly string[,] s_DefaultItems =
+		private static readonly string[,] m_DefaultItems =
 		{
 			{ "WorkOrders", "Work Orders" },
 			{ "ServiceRequests", "Service Requests" },
@@ -46,7 +45,7 @@ namespace Welririx.MyWelririx.Baa
 		/// <summary>
 		/// The display options of every history item (ID, text).
 		/// </summary>
-		private static readonly string[,] s_Options =
+		private static readonly string[,] m_Options =
 		{
 			{ "Expanded", "Show expanded" },
 			{ "Collapsed", "Show collapsed" },
@@ -73,33 +72,30 @@ namespace Welririx.MyWelririx.Baa
 		public Result Load()
 		{
 			Result res = Result.Success;
-			if (!UserSecurityService.IsCurrentUserAvailable)
-			{
-				res += new Result(1, ResultSeverity.Error, "No user is signed in.");
-				return res;
-			}
 			UserPreferences preferences = UserSecurityService.CurrentUser.Preferences;
-			List<AssetLHPreferenceItem> items = new List<AssetLHPreferenceItem>();
-			for (int i = 0; i < s_DefaultItems.GetLength(0); i++)
+			Items = new List<AssetLHPreferenceItem>();
+			for (int i = 0; i < m_DefaultItems.GetLength(0); i++)
 			{
-				string[] saved = ReadItem(preferences, s_DefaultItems[i, 0]).Split(';');
+				string[] saved = ReadItem(preferences, m_DefaultItems[i, 0]).Split(';');
 				int order;
 				if (saved.Length < 3 || !int.TryParse(saved[0], out order))
 				{
-					saved = DefaultValue(s_DefaultItems[i, 0]).Split(';');
 					order = i + 1;
 				}
 				ArrayList options = new ArrayList();
-				for (int o = 0; o < s_Options.GetLength(0); o++)
+				for (int o = 0; o < m_Options.GetLength(0); o++)
 				{
-					options.Add(new AssetLHPreferenceOption(s_Options[o, 0], s_Options[o, 1]));
+					options.Add(new AssetLHPreferenceOption(m_Options[o, 0], m_Options[o, 1]));
 				}
-				AssetLHPreferenceItem item = new AssetLHPreferenceItem(s_DefaultItems[i, 0], s_DefaultItems[i, 1], order, options);
-				item.Selected = saved[2];
-				items.Add(item);
+				// In the user's order: after the items of the same or a lower order, so equal orders keep the list's order.
+				int at = Items.Count;
+				while (at > 0 && Items[at - 1].Order > order)
+				{
+					at--;
+				}
+				Items.Insert(at, new AssetLHPreferenceItem(m_DefaultItems[i, 0], m_DefaultItems[i, 1], order, options));
 			}
-			// Number them 1..Count in the user's order (a stable sort: equal orders keep the list's order).
-			Items = items.OrderBy(item => item.Order).ToList();
+			// Number them 1..Count.
 			for (int i = 0; i < Items.Count; i++)
 			{
 				Items[i].Order = i + 1;
@@ -112,7 +108,12 @@ namespace Welririx.MyWelririx.Baa
 		/// </summary>
 		internal static string ReadItem(UserPreferences preferences, string id)
 		{
-			return preferences.Get(KeyPrefix + id) as string ?? DefaultValue(id);
+			string value = preferences.Get(KeyPrefix + id) as string;
+			if (value == null)
+			{
+				value = DefaultValue(id);
+			}
+			return value;
 		}
 
 		/// <summary>
@@ -121,9 +122,9 @@ namespace Welririx.MyWelririx.Baa
 		private static string DefaultValue(string id)
 		{
 			int order = 0;
-			for (int i = 0; i < s_DefaultItems.GetLength(0); i++)
+			for (int i = 0; i < m_DefaultItems.GetLength(0); i++)
 			{
-				if (s_DefaultItems[i, 0] == id)
+				if (m_DefaultItems[i, 0] == id)
 				{
 					order = i + 1;
 				}
@@ -176,7 +177,7 @@ namespace Welririx.MyWelririx.Baa
 		}
 
 		/// <summary>
-		/// The OptionID of the chosen display option.
+		/// The OptionID of the display option the user chose in the preferences dialog.
 		/// </summary>
 		public string Selected
 		{

@@ -40,29 +40,137 @@ namespace Welririx.MyWelririx.Baa
 			this.WorkOrders = AssetLHPreferenceConfig.ReadItem(preferences, "WorkOrders");
 		}
 
-		public bool WorkStatus { get; set; }
-		public bool RecentWorkOrders { get; set; }
-		public bool RecentServiceRequests { get; set; }
-		public bool RecentInspections { get; set; }
+		public bool WorkStatus
+		{
+			get;
+			set;
+		}
 
-		public string AssetGroups { get; set; }
-		public string AssetIndexes { get; set; }
-		public string AssetRiskEvents { get; set; }
-		public string AssociatedParts { get; set; }
-		public string Contacts { get; set; }
-		public string Failures { get; set; }
-		public string FuelUsage { get; set; }
-		public string InspectionSchedules { get; set; }
-		public string Inspections { get; set; }
-		public string LocationHistory { get; set; }
-		public string MaintenanceSchedules { get; set; }
-		public string ServiceRequests { get; set; }
-		public string Usage { get; set; }
-		public string UsageAreaHistory { get; set; }
-		public string UsePermits { get; set; }
-		public string Valuations { get; set; }
-		public string Warranties { get; set; }
-		public string WorkOrders { get; set; }
+		public bool RecentWorkOrders
+		{
+			get;
+			set;
+		}
+
+		public bool RecentServiceRequests
+		{
+			get;
+			set;
+		}
+
+		public bool RecentInspections
+		{
+			get;
+			set;
+		}
+
+		public string AssetGroups
+		{
+			get;
+			set;
+		}
+
+		public string AssetIndexes
+		{
+			get;
+			set;
+		}
+
+		public string AssetRiskEvents
+		{
+			get;
+			set;
+		}
+
+		public string AssociatedParts
+		{
+			get;
+			set;
+		}
+
+		public string Contacts
+		{
+			get;
+			set;
+		}
+
+		public string Failures
+		{
+			get;
+			set;
+		}
+
+		public string FuelUsage
+		{
+			get;
+			set;
+		}
+
+		public string InspectionSchedules
+		{
+			get;
+			set;
+		}
+
+		public string Inspections
+		{
+			get;
+			set;
+		}
+
+		public string LocationHistory
+		{
+			get;
+			set;
+		}
+
+		public string MaintenanceSchedules
+		{
+			get;
+			set;
+		}
+
+		public string ServiceRequests
+		{
+			get;
+			set;
+		}
+
+		public string Usage
+		{
+			get;
+			set;
+		}
+
+		public string UsageAreaHistory
+		{
+			get;
+			set;
+		}
+
+		public string UsePermits
+		{
+			get;
+			set;
+		}
+
+		public string Valuations
+		{
+			get;
+			set;
+		}
+
+		public string Warranties
+		{
+			get;
+			set;
+		}
+
+		public string WorkOrders
+		{
+			get;
+			set;
+		}
 
 		/// <summary>
 		/// Writes these values into the user's preferences and saves them.

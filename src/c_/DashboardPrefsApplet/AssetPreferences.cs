@@ -14,7 +14,11 @@ namespace Welririx.MyWelririx.Baa
 
 		public AssetPreferences(UserPreferences preferences)
 		{
-			this.RWDisplayUnit = preferences.Get(RWDisplayUnitKey) as string ?? "";
+			this.RWDisplayUnit = preferences.Get(RWDisplayUnitKey) as string;
+			if (this.RWDisplayUnit == null)
+			{
+				this.RWDisplayUnit = "";
+			}
 		}
 
 		/// <summary>

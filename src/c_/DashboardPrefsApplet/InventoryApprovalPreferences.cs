@@ -14,7 +14,11 @@ namespace Welririx.MyWelririx.Inventory
 
 		public InventoryApprovalPreferences(UserPreferences preferences)
 		{
-			this.SelectedLevels = preferences.Get(SelectedLevelsKey) as string ?? "";
+			this.SelectedLevels = preferences.Get(SelectedLevelsKey) as string;
+			if (this.SelectedLevels == null)
+			{
+				this.SelectedLevels = "";
+			}
 		}
 
 		/// <summary>
