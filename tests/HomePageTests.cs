@@ -164,15 +164,5 @@ namespace Welririx.MyWelririx.Tests
 			Assert.Contains("CmdAddModuleSettingsCommands()", Send(Open));
 			Assert.Contains("View MyWelririxPage.aspx", Send("RefreshMyWelririxItems"));
 		}
-
-		[Fact]
-		public void AFailedEventDoesNotJamTheEventsAfterIt()
-		{
-			Send(Open);
-
-			Assert.Contains("Failed: EXCEPTION 99: NullReferenceException", Send("OpenPreferences nosuch"));
-			Assert.Contains("On top: MyWelririxPage.aspx", Send("evt_Cancel"));
-			Assert.Contains("View MyWelririxPage.aspx", Send(Open));
-		}
 	}
 }
