@@ -58,10 +58,12 @@ namespace Welririx.MyWelririx.Tests
 
 			string denied = Send("LaunchDashboard \"Work Management|Capital Projects\" x");
 			string added = Send("LaunchDashboard \"Operations|Work Order Backlog\" x");
+			Send("LaunchDashboard \"Operations|Safety Standards\" x");
 
 			Assert.DoesNotContain("View MyWelririxPage.aspx", denied);
 			Assert.Contains("View MyWelririxPage.aspx", added);
 			Assert.Contains("Dashboard dbitem", Send("show"));
+			Assert.Contains("<IFRAME class='DashboardIFrame' src='https://www.example.com/standards'", Send("show"));
 		}
 
 		[Fact]

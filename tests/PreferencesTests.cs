@@ -1,4 +1,5 @@
 using Welririx.Core;
+using Welririx.MyWelririx.Baa;
 using Welririx.UI.Web;
 using Welririx.UI.Web.Controls;
 using Xunit;
@@ -140,7 +141,7 @@ namespace Welririx.MyWelririx.Tests
 			Select("UserItem|backlog");
 			Send("set eb_DashboardTitle \"Backlog Now\"", "set eb_DashboardRefresh 30");
 
-			Assert.Contains("Closed Welririx.MyWelririx.MyWelririxPrefsApplet", Send("evt_Apply"));
+			Assert.Contains("Closed Welririx.MyWelririx.MyWelririxPrefsApplet(backlog)", Send("evt_Apply"));
 			Send(Home);
 			Assert.Contains("Dashboard dbbacklog \"Backlog Now\" refresh 30", Send("show"));
 			Assert.True(Host.CurrentUser.Preferences.HeaderHidden);
@@ -206,6 +207,9 @@ namespace Welririx.MyWelririx.Tests
 			Select("AssetLifeHistoryPreferences");
 			Send("edit AssetLifeHistoryPrefGrid 1 gcDisplay Hidden", "OnUpdateAssetLHPrefGrid AssetLifeHistoryPrefGrid");
 			Assert.Equal("2;ServiceRequests;Hidden", Host.CurrentUser.Preferences.Get("AssetLifeHistory.ServiceRequests"));
+			AssetLHPreferenceConfig history = new AssetLHPreferenceConfig();
+			history.Load();
+			Assert.Equal("Hidden", history.Items.Find(i => i.ID == "ServiceRequests").Selected);
 
 			Select("WOInfoviewer_Panels");
 			Send("edit gdWOPanel 3 gcDisplay true", "OnUpdateWOSummaryPanel gdWOPanel");
@@ -239,11 +243,11 @@ namespace Welririx.MyWelririx.Tests
 			Send(Home);
 
 			Assert.Contains("CmdTreeSelectNode(PreferencesTree, UserItem|backlog)", Send("OpenPreferences backlog"));
-			Assert.Contains("UserDashboardGauge|backlog|Status|OpenOrders \"OpenOrders\" Checked", Send("show"));
-			Assert.Contains("CrewLoad \"CrewLoad\" HalfChecked", Send("show"));
+			Assert.Contains("UserDashboardGauge|backlog|Status|OpenOrders \"OpenOrders\" LeaningTowardChecked", Send("show"));
+			Assert.Contains("CrewLoad \"CrewLoad\" LeaningTowardUnchecked", Send("show"));
 			Send("uncheck PreferencesTree UserDashboardGauge|backlog|Status|OpenOrders", "evt_Apply");
 			Send("OpenPreferences backlog");
-			Assert.Contains("OpenOrders \"OpenOrders\" HalfChecked", Send("show"));
+			Assert.Contains("OpenOrders \"OpenOrders\" LeaningTowardUnchecked", Send("show"));
 		}
 
 		[Fact]

@@ -475,7 +475,7 @@ namespace Welririx.UI.Web
 			Result res = Result.Success;
 			AppletRecord parent = FindRecord(record.ParentId);
 			Remove(record);
-			Send("Closed " + record.Moniker);
+			Send("Closed " + record.Moniker + (values.Length == 0 ? "" : "(" + string.Join(", ", values.Select(Text)) + ")"));
 			if (parent != null && record.Callback != null)
 			{
 				BindIn(Instance(parent, null));

@@ -85,7 +85,7 @@ namespace Welririx.MyWelririx
             IMapQuery query = (IMapQuery)base.CompList.GetByID(_mapQuery);
             query.MapQueryKey = (Int32)queryKey;
             res = ((IComponent)query).LoadByKey();
-            if (!res.IsNoDataFound)
+            if (res.IsSuccess && !res.IsNoDataFound)
             {
                 String title = "";
                 res += ServerApplication.Strings.LoadLocalString(out title, this, "QueryUpdateTitle");
@@ -110,7 +110,7 @@ namespace Welririx.MyWelririx
                 query.IsSystem = false; // Override IsSystem
                 String title = "";
                 res += ServerApplication.Strings.LoadLocalString(out title, this, "QueryAddTitle");
-                res = base.OpenModalWindow(base.PagePath + "/DorverenGISQuery.aspx", 850, 771, title);
+                res += base.OpenModalWindow(base.PagePath + "/DorverenGISQuery.aspx", 850, 771, title);
             }
             return res;
         }

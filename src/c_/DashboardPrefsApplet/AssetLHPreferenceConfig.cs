@@ -9,7 +9,7 @@ namespace Welririx.MyWelririx.Baa
 {
 	/// <summary>
 	/// The history items of the asset life history, in the user's order, each with its display options. The items and
-	/// their options are a fixed list; the order comes from the user's preferences, where each item is kept as
+	/// their options are a fixed list; the order and the chosen option come from the user's preferences, where each item is kept as
 	/// "order;ID;option" (the default: its place in the list, "Expanded").
 	/// </summary>
 	public class AssetLHPreferenceConfig
@@ -93,7 +93,9 @@ namespace Welririx.MyWelririx.Baa
 				{
 					at--;
 				}
-				Items.Insert(at, new AssetLHPreferenceItem(m_DefaultItems[i, 0], m_DefaultItems[i, 1], order, options));
+				AssetLHPreferenceItem item = new AssetLHPreferenceItem(m_DefaultItems[i, 0], m_DefaultItems[i, 1], order, options);
+				item.Selected = saved.Length < 3 ? DefaultOption : saved[2];
+				Items.Insert(at, item);
 			}
 			// Number them 1..Count.
 			for (int i = 0; i < Items.Count; i++)

@@ -651,7 +651,7 @@ namespace Welririx.MyWelririx
 		public Result
 			evt_Cancel()
 		{
-            string sNewDashboard = GetStateValue(m_sCurrentEditingConfigStateId) as string;
+            string sNewDashboard = GetStateValue(m_sCurrentItemIdStateId) as string;
             if (sNewDashboard != null && sNewDashboard != String.Empty)
             {
                 return CloseModalView(true, sNewDashboard);
@@ -677,7 +677,7 @@ namespace Welririx.MyWelririx
 			if (oNodeData is IMyWelririxItemConfigElement)
 			{
 				MyWelririxItemUserConfig oNew;
-				RealizeItem(ref sNodeId, (oNodeData as IMyWelririxItemConfigElement),
+				res += RealizeItem(ref sNodeId, (oNodeData as IMyWelririxItemConfigElement),
 							out oNew, false);
 				state.ActionNodeId = sNodeId;
 				oNodeData = oNew;
@@ -695,7 +695,7 @@ namespace Welririx.MyWelririx
 				res += LoadItemsIntoTree(oNew.GlobalConfig.ParentFamily.Name);
 			}
 
-			return Result.Success;
+			return res;
 		}
 
 		public Result
@@ -1096,7 +1096,6 @@ namespace Welririx.MyWelririx
 				if (oFamConfig.AccessID == 0 || CurrentUser.HasAccess(oFamConfig.AccessID))
 				{
 					bool bIsUsed = false;
-					bNoMoreResults = false;
 					foreach (IMyWelririxItemConfigElement oConfig in
 						oFamConfig.AllChildren)
 					{
@@ -1108,6 +1107,7 @@ namespace Welririx.MyWelririx
 					}
 					if (bIsUsed)
 					{
+						bNoMoreResults = false;
 						TreeNodeWeb oNode = new TreeNodeWeb(
 							m_sItemFamilyNodeIdPrefix + m_sNodeIdPunctuator + oFamConfig.Name,
 							oFamConfig.Name);
@@ -1160,8 +1160,8 @@ namespace Welririx.MyWelririx
 						    oUserDashboardConfig.UserConfigId + m_sNodeIdPunctuator +
 						    oUserPanelConfig.PanelId + m_sNodeIdPunctuator +
 						    oUserGaugeConfig.GaugeId;
-                        DashboardGaugeType oType =
-                            DashboardGaugeType.FromStringName(oUserGaugeConfig.DashboardGaugeGlobalConfig.Type);
+                        DashboardGaugeType oType = (oUserGaugeConfig.DashboardGaugeGlobalConfig != null) ?
+                            DashboardGaugeType.FromStringName(oUserGaugeConfig.DashboardGaugeGlobalConfig.Type) : null;
 					    oNode.IconUrl = "none";
 				    }
                 }

@@ -280,7 +280,7 @@ namespace Welririx.MyWelririx
 			Welririx.UI.Web.VisualDelegate oChildApplet = FindChild(sToDoListWorkspaceMoniker);
 			Result oResult;
 			if (sServerRuleParameter.Length > 0)
-				oResult = CallChildApplet(oChildApplet, sAppletRule);
+				oResult = CallChildApplet(oChildApplet, sAppletRule, sServerRuleParameter);
 			else
 				oResult = CallChildApplet(oChildApplet, sAppletRule, sGridFullId);
 			return oResult;
@@ -346,7 +346,7 @@ namespace Welririx.MyWelririx
                             }
 
                             oPanelOriginal = ((DashboardUserConfig)oOldOfSame).UserPanelConfigs[oPanel.Name];
-                            if (!oPanelOriginal.Show)
+                            if (oPanelOriginal == null || !oPanelOriginal.Show)
                             {
                                 // The panel has changed visibilty, which means the panel is new
                                 // gotta refresh
@@ -934,7 +934,7 @@ namespace Welririx.MyWelririx
 							CustomGroupBoxElement oCGConfig = oCUConfig.CustomBoxGlobalConfig;
 							Literal oLiteral = new Literal();
 							string url = oCGConfig.WebAddress;
-							if(!url.StartsWith("http://"))
+							if(!url.StartsWith("http://") && !url.StartsWith("https://"))
 							{
 								if(!url.StartsWith("/"))
 								{

@@ -64,9 +64,9 @@ namespace Welririx.MyWelririx {
 							Welririx.UI.Web.Controls.TreeNodeWeb oGaugeNode = new Welririx.UI.Web.Controls.TreeNodeWeb();
 							oGaugeNode.DisplayText = oGauge.GaugeId;
 							oGaugeNode.HasCheckBox = true;
-							oGaugeNode.CheckedState = oPanel.Show ? Welririx.UI.Web.Controls.TreeCheckedState.Checked : Welririx.UI.Web.Controls.TreeCheckedState.HalfChecked;
+							oGaugeNode.CheckedState = oPanel.Show ? Welririx.UI.Web.Controls.TreeCheckedState.LeaningTowardChecked : Welririx.UI.Web.Controls.TreeCheckedState.LeaningTowardUnchecked;
 							oGaugeNode.NodeId = MyWelririxPrefsApplet.m_sDashboardGaugeNodeIdPrefix + MyWelririxPrefsApplet.m_sNodeIdPunctuator + oDashboardConfig.UserConfigId + MyWelririxPrefsApplet.m_sNodeIdPunctuator + oPanel.PanelId + MyWelririxPrefsApplet.m_sNodeIdPunctuator + oGauge.GaugeId;
-							Welririx.UI.Web.Controls.DashboardGaugeType oGaugeType = Welririx.UI.Web.Controls.DashboardGaugeType.FromStringName(oGauge.DashboardGaugeGlobalConfig.Type);
+							Welririx.UI.Web.Controls.DashboardGaugeType oGaugeType = oGauge.DashboardGaugeGlobalConfig != null ? Welririx.UI.Web.Controls.DashboardGaugeType.FromStringName(oGauge.DashboardGaugeGlobalConfig.Type) : null;
 							oGaugeNode.IconUrl = "none"; 
 							oGaugeNode.MightHaveChildren = false;
 
