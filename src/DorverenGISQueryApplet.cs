@@ -439,7 +439,7 @@ namespace Welririx.MyWelririx
         public Result EnableDateFilter(params Object[] parameters)
         {
             Result res = Result.Success;
-            string type = base.GetControlValContaining<string>("ddbType");
+            string type = base.GetControlValueContaining<string>("ddbType");
             QueryType queryType = this.GetQueryType();
 
             if (queryType == QueryType.SQLQuery)
@@ -472,7 +472,7 @@ namespace Welririx.MyWelririx
         /// </summary>
         private QueryType GetQueryType()
         {
-            return EnumerationUtil.GetValue<QueryType>(base.GetControlValContaining<string>("ddbType"));
+            return EnumerationUtil.GetValue<QueryType>(base.GetControlValueContaining<string>("ddbType"));
         }
 
         /// <summary>

@@ -585,11 +585,11 @@ namespace Welririx.MyWelririx
             //other features call the method without the id substring.. not sure of what this matters
             //this method and the one on the aspx should be the only places calling this
             id = id.Substring(12);
-			int left = int.Parse(x.SeparateBy(new char[] { '.' })[0]);
-			int top = int.Parse(y.SeparateBy(new char[] { '.' })[0]);
-			int order = int.Parse(z.SeparateBy(new char[] { '.' })[0]);
-			int width = int.Parse(w.SeparateBy(new char[] { '.' })[0]);
-			int height = int.Parse(h.SeparateBy(new char[] { '.' })[0]);
+			int left = int.Parse(x.Split(new char[] { '.' })[0]);
+			int top = int.Parse(y.Split(new char[] { '.' })[0]);
+			int order = int.Parse(z.Split(new char[] { '.' })[0]);
+			int width = int.Parse(w.Split(new char[] { '.' })[0]);
+			int height = int.Parse(h.Split(new char[] { '.' })[0]);
 			
 			MyWelririxItemUserConfigCollection col = MyWelririxItemUserConfigCollection.Get(CurrentUser, Page.Session);
 			

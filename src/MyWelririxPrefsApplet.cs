@@ -1219,7 +1219,7 @@ namespace Welririx.MyWelririx
 			{
 				_CurrentGaugeConfig.Range3StartValue = (double)oValue;
 			}
-			oValue = GetControlValContaining("_ebNormalColor");
+			oValue = GetControlValueContaining("_ebNormalColor");
 			if (oValue != null && !String.IsNullOrWhiteSpace(oValue.ToString()))
 			{
 				_CurrentGaugeConfig.Range1Color = (System.Drawing.Color)oValue;

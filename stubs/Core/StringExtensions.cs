@@ -5,18 +5,10 @@ using System.Globalization;
 namespace Welririx.Core
 {
 	/// <summary>
-	/// Conversions and splitting of text, as extension methods on string.
+	/// Conversions of text, as extension methods on string.
 	/// </summary>
 	public static class StringExtensions
 	{
-		/// <summary>
-		/// The parts of the text between the separators.
-		/// </summary>
-		public static string[] SeparateBy(this string s, char[] separators)
-		{
-			return s.Split(separators);
-		}
-
 		/// <summary>
 		/// The text as an int; empty text gives 0.
 		/// </summary>

@@ -325,16 +325,6 @@ namespace Welririx.UI.Web
 			return Host.Send("MessageBox(" + type + ", " + message + ")");
 		}
 
-		public object GetControlValContaining(string id)
-		{
-			return GetControlValueContaining(id);
-		}
-
-		public T GetControlValContaining<T>(string id)
-		{
-			return GetControlValueContaining<T>(id);
-		}
-
 		/// <summary>
 		/// The client id of the control of the current page whose id is or contains this one.
 		/// </summary>
