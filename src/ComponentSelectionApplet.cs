@@ -42,7 +42,7 @@ namespace Welririx.MyWelririx
 		const string ProductFamilyClass = "Welririx.MetaData.ProductFamily";
 		const string ProductFamilyCollectionClass = "Welririx.MetaData.ProductFamilyCollection";
 
-		const char _seprator = '$';
+		const char _separator = '$';
 
 		private const string WindowTitle = "Select GIS Component";
 		private const int WindowWidth = 450;
@@ -160,16 +160,16 @@ namespace Welririx.MyWelririx
 			IProductFamilyCollection pfColl 
 				= (IProductFamilyCollection) ServerApplication.NewComponent(ComponentSelectionApplet.ProductFamilyCollectionClass, null, CurrentUser);
 
-			DBOperativeCollection optCollOne = new DBOperativeCollection();
+			DBOperativeCollection optCollWhere = new DBOperativeCollection();
 			//just load up agency prod fams or enhance. no need for both
 			if(ProductFamiliesRootNodeText == ProductFamiliesRootNodeText_Agency)
-				optCollOne.Add(new IDOperativeByCommonID("MetaData", "ProductFamily.IsEnhancementFamily", ComparisonOperator.Equal, 'Y'));
+				optCollWhere.Add(new IDOperativeByCommonID("MetaData", "ProductFamily.IsEnhancementFamily", ComparisonOperator.Equal, 'Y'));
 			else
-				optCollOne.Add(new IDOperativeByCommonID("MetaData", "ProductFamily.IsEnhancementFamily", ComparisonOperator.Equal, 'N'));
+				optCollWhere.Add(new IDOperativeByCommonID("MetaData", "ProductFamily.IsEnhancementFamily", ComparisonOperator.Equal, 'N'));
 			
-			DBOperativeCollection optCollTwo = new DBOperativeCollection();
-			optCollTwo.Add(new IDOperativeByCommonID ("MetaData", "ProductFamily.Name", OrderByDirection.Asc));
-			res += pfColl.Load((DBOperativeCollection)null, optCollOne, optCollTwo);
+			DBOperativeCollection optCollOrderBy = new DBOperativeCollection();
+			optCollOrderBy.Add(new IDOperativeByCommonID ("MetaData", "ProductFamily.Name", OrderByDirection.Asc));
+			res += pfColl.Load((DBOperativeCollection)null, optCollWhere, optCollOrderBy);
 
 			TreeNodeWeb ProductFamiliesRootNode = ConstructProductFamiliesRootNode(ProductFamiliesRootNodeText);
 

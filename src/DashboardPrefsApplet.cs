@@ -56,9 +56,9 @@ namespace Welririx.MyWelririx {
 				oDashboardNode.MightHaveChildren = oDashboardType.MightHaveChildPreferences;
 
 				if (oDashboardConfig is Welririx.UI.Web.Controls.DashboardUserConfig) {
-					Welririx.UI.Web.Controls.DashboardUserConfig oDashboards = oDashboardConfig as Welririx.UI.Web.Controls.DashboardUserConfig;
+					Welririx.UI.Web.Controls.DashboardUserConfig oDashboard = oDashboardConfig as Welririx.UI.Web.Controls.DashboardUserConfig;
 
-					foreach (Welririx.UI.Web.Controls.DashboardPanelUserConfig oPanel in oDashboards.UserPanelConfigs) {
+					foreach (Welririx.UI.Web.Controls.DashboardPanelUserConfig oPanel in oDashboard.UserPanelConfigs) {
 
 						foreach (Welririx.UI.Web.Controls.DashboardGaugeUserConfig oGauge in oPanel.UserGaugeConfigs) {
 							Welririx.UI.Web.Controls.TreeNodeWeb oGaugeNode = new Welririx.UI.Web.Controls.TreeNodeWeb();

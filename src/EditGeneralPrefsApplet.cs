@@ -62,8 +62,8 @@ namespace Welririx.MyWelririx
 				suspendPrefs.Checked = Core.Security.UserSecurityService.CurrentUser.SuspendPreferences; 
 			}
 
-			CheckBox showTooltips = (CheckBox) FindControl("disableTooltips");
-			showTooltips.Checked = _GeneralPrefs.DisableTooltips;
+			CheckBox disableTooltips = (CheckBox) FindControl("disableTooltips");
+			disableTooltips.Checked = _GeneralPrefs.DisableTooltips;
 
 			CheckBox hideHeader = (CheckBox) FindControl("hideHeader");
 			hideHeader.Checked = _GeneralPrefs.HeaderHidden;
@@ -82,18 +82,18 @@ namespace Welririx.MyWelririx
 			showDevTools.IsVisible = Core.ServerApplication.SysConfig.RuntimeMode == Welririx8Config.RuntimeModes.Development;
 
 			DropDownBox themeDdl = (DropDownBox) FindControl("theme");
-			IEnumerable<ThemeConfigElement> oTheme = null;
+			IEnumerable<ThemeConfigElement> oThemes = null;
 			ThemesConfigElement themeElement = Core.ServerApplication.SysConfig.Config.RuntimeFlags.Themes;
 
 			if (themeElement != null) {
-				oTheme = themeElement.Themes;
+				oThemes = themeElement.Themes;
 			
 				int themeCounter = 0;
 				DropDownItem noneSelector = new DropDownItem("----", " ", "");
 				themeDdl.Items.Add(noneSelector);
 				themeDdl.NoneValue = noneSelector;
 
-				foreach(ThemeConfigElement theme in oTheme) {
+				foreach(ThemeConfigElement theme in oThemes) {
 					themeDdl.Items.Add(new DropDownItem(theme.Name, theme.Package, ""));
 					themeCounter++;
 				}
