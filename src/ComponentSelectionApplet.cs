@@ -169,7 +169,7 @@ namespace Welririx.MyWelririx
 			
 			DBOperativeCollection optCollOrderBy = new DBOperativeCollection();
 			optCollOrderBy.Add(new IDOperativeByCommonID ("MetaData", "ProductFamily.Name", OrderByDirection.Asc));
-			res += pfColl.Load((DBOperativeCollection)null, optCollWhere, optCollOrderBy);
+			res += pfColl.Load(null, optCollWhere, optCollOrderBy);
 
 			TreeNodeWeb ProductFamiliesRootNode = ConstructProductFamiliesRootNode(ProductFamiliesRootNodeText);
 

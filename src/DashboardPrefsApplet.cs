@@ -33,8 +33,7 @@ namespace Welririx.MyWelririx {
 
 		protected override Welririx.Core.Result InitialLoad() {
 
-			string sDashboardName = m_sDashboardName;
-			Welririx.UI.Web.Controls.MyWelririxItemUserConfig oDashboardConfig = m_oUserConfigCollection[sDashboardName];
+			Welririx.UI.Web.Controls.MyWelririxItemUserConfig oDashboardConfig = m_oUserConfigCollection[m_sDashboardName];
 						
 			DashboardPrefs _page = Page as DashboardPrefs;
 			Welririx.Core.Result oResult = Core.Result.Success;

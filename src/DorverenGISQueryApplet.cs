@@ -84,7 +84,7 @@ namespace Welririx.MyWelririx
             // Load Components with the supplied params
             IMapQuery query = (IMapQuery)base.CompList.GetByID(_mapQuery);
             query.MapQueryKey = (Int32)queryKey;
-            res = ((IComponent)query).LoadByKey();
+            res = query.LoadByKey();
             if (res.IsSuccess && !res.IsNoDataFound)
             {
                 String title = "";
@@ -104,7 +104,7 @@ namespace Welririx.MyWelririx
 
             // Load Components with the supplied params
             IMapQuery query = (IMapQuery)base.CompList.GetByID(_mapQuery);
-            res += ((IComponent)query).CopyFrom(GISQueryToDuplicate, false, true);  // Before copying to IsSystem override
+            res += query.CopyFrom(GISQueryToDuplicate, false, true);  // Before copying to IsSystem override
             if (res.IsSuccess)
             {
                 query.IsSystem = false; // Override IsSystem
@@ -413,7 +413,7 @@ namespace Welririx.MyWelririx
             if (query.AdHocReport.ReportKey > 1) // Has SelectAll Report been selected?
             {
                 res += base.CallChildApplet("Welririx.Core.Reporting.AdhocReportingApplet",
-                    (EventDelegate)null, new object[] { query.AdHocReport.ReportKey, true });
+                    null, new object[] { query.AdHocReport.ReportKey, true });
             }
             return res;
         }

@@ -83,7 +83,7 @@ namespace Welririx.MyWelririx {
 			preferences.OpenNewWindows = OpenNewWindows;
 			preferences.ShowContentManagerButton = ShowContentManagerButton;
 			preferences.ShowDeveloperTools = ShowDeveloperTools;
-			((ObjectPreferences)preferences).Save();
+			preferences.Save();
       
       return;
 		}

@@ -175,7 +175,7 @@ namespace Welririx.MyWelririx
 			oPrefs = (ControlPreferenceService) PreferenceService;
 			oCommand = oPrefs.ApplyPreferences (Page.ViewPage,
 				delegate(string id) {
-					return (Welririx.UI.Web.Controls.IPersonalizable)FindControlChild((System.Web.UI.Control)Page, id);
+					return (Welririx.UI.Web.Controls.IPersonalizable)FindControlChild(Page, id);
 				}
 			);
 
@@ -827,7 +827,7 @@ namespace Welririx.MyWelririx
 						try
 						{
 							// To create dynamically added controls (gauges etc), AddMyWelririxItem must be called on PreInit stage
-							oResult += AddMyWelririxItem (oConfig, ref iNonPositionedIndex, ((Welririx.UI.Web.Controls.Page)Page).Form, false);
+							oResult += AddMyWelririxItem (oConfig, ref iNonPositionedIndex, Page.Form, false);
 						}
 						catch (Exception ex)
 						{
@@ -940,7 +940,7 @@ namespace Welririx.MyWelririx
 								{
 									url = "/" + url;
 								}
-								url = ((System.Web.UI.Page)(VContext.Page)).Request.ApplicationPath + url;
+								url = VContext.Page.Request.ApplicationPath + url;
 							}
 							oLiteral.Text = string.Format("<IFRAME class='DashboardIFrame' src='{0}' style='width:{1}px;height:{2}px;' ></IFRAME>", url, (oGroupBox.Width.Value - 2), (oGroupBox.Height.Value - 22));
 							oGroupBox.Controls.Add(oLiteral);
@@ -992,8 +992,8 @@ namespace Welririx.MyWelririx
 								{
 									Welririx.UI.Web.Controls.Grid grid = new Grid();
 									grid.ID = "grid" + oTUConfig.UserConfigId;
-									grid.Width = (Unit)40;
-									grid.Height = (Unit)100;
+									grid.Width = 40;
+									grid.Height = 100;
 									grid.CanAdd = false; //Override the descriptor, as we don't have any call backs
 									grid.CanDelete = false;
 									grid.CanEdit = false;
@@ -1077,13 +1077,13 @@ namespace Welririx.MyWelririx
 			groupBox.FixedSize = true;
 			if (height > 0)
 			{
-				groupBox.Width = (Unit)width;
-				groupBox.Height = (Unit)height;
+				groupBox.Width = width;
+				groupBox.Height = height;
 			}
 			else
 			{
-				groupBox.Width = (Unit)400;
-				groupBox.Height = (Unit)100;
+				groupBox.Width = 400;
+				groupBox.Height = 100;
 			}
 			groupBox.Style["POSITION"] = "absolute";
 			groupBox.Style["LEFT"] = string.Concat(left, "px");

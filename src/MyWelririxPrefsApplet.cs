@@ -357,7 +357,7 @@ namespace Welririx.MyWelririx
             Result res = ClearAllPreference();
             if (res.IsSuccess)
             {
-                res = ((DatabaseStoredPreferences)(CurrentUser.Preferences)).DeleteAll();
+                res = CurrentUser.Preferences.DeleteAll();
                 if(res.IsSuccess)
                 {
                     CurrentUser.Preferences.Reload();
@@ -868,7 +868,7 @@ namespace Welririx.MyWelririx
 				{
 					if (oChildPanelConfig.Show)
 					{
-                        ((MyWelririxItemUserConfig)(oDashboardConfig)).Show = true;
+                        oDashboardConfig.Show = true;
                         MoveToFront(m_oUserConfigCollection, oDashboardConfig);
 						break;
 					}
@@ -1768,7 +1768,7 @@ namespace Welririx.MyWelririx
 
                 if (res.IsSuccess)
                 {
-                    XmlNodeList oUOMs = (XmlNodeList)oAssetConfigFile.SelectNodes("//ROADWAY/UNITSOFMEASURE/UOM");
+                    XmlNodeList oUOMs = oAssetConfigFile.SelectNodes("//ROADWAY/UNITSOFMEASURE/UOM");
                     foreach (XmlNode oNode in oUOMs)
                     {
                         string name = oNode.Attributes["name"].Value;

@@ -38,12 +38,10 @@ namespace Welririx.MyWelririx {
       container.Controls.Clear();
 
       if (dashboardId != null && dashboardId != System.String.Empty) { 
-        DashboardUserConfig config = MyWelririxItemUserConfigCollection.Get(this.CurrentUser, this.Page.Session)[dashboardId] 
+        DashboardUserConfig dbconfig = MyWelririxItemUserConfigCollection.Get(this.CurrentUser, this.Page.Session)[dashboardId] 
             as DashboardUserConfig;
 
-        if (config != null) {
-          DashboardUserConfig dbconfig = config;
-          DashboardUserConfig viewConfig = dbconfig;
+        if (dbconfig != null) {
           int displayPanelsCount = 0;
           foreach (DashboardPanelUserConfig userConfig in dbconfig.UserPanelConfigs) {
             if (userConfig.Show) {
@@ -64,7 +62,7 @@ namespace Welririx.MyWelririx {
           dashboardBox.ID = "welririxItem" + dbconfig.UserConfigId;
           dashboardBox.CanMinimize = false;
 
-          Dashboard db = new Dashboard(viewConfig);
+          Dashboard db = new Dashboard(dbconfig);
           db.ID = "db" + dbconfig.UserConfigId;
           db.Width = new Unit(dashboardWidth, UnitType.Pixel);
           db.Height = Unit.Parse("200px");

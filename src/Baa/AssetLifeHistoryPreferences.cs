@@ -200,7 +200,7 @@ namespace Welririx.MyWelririx.Baa
 			preferences.Set(Valuations, KeyPrefix + "Valuations");
 			preferences.Set(Warranties, KeyPrefix + "Warranties");
 			preferences.Set(WorkOrders, KeyPrefix + "WorkOrders");
-			((ObjectPreferences)preferences).Save();
+			preferences.Save();
 		}
 
 		/// <summary>

@@ -36,7 +36,7 @@ namespace Welririx.MyWelririx.Baa
 		public void SavePreferences(UserPreferences preferences, User user)
 		{
 			preferences.Set(RWDisplayUnit, RWDisplayUnitKey);
-			((ObjectPreferences)preferences).Save();
+			preferences.Save();
 		}
 	}
 }

@@ -36,7 +36,7 @@ namespace Welririx.MyWelririx.WorkOrders
 		public void SavePreferences(UserPreferences preferences, User user)
 		{
 			preferences.Set(SelectedLevels, SelectedLevelsKey);
-			((ObjectPreferences)preferences).Save();
+			preferences.Save();
 		}
 	}
 }
