@@ -464,7 +464,7 @@ namespace Welririx.MyWelririx
 			TreeSelectionState selectionState = GetControlValue(this._trTableClientId) as TreeSelectionState;
 			string nodeID = selectionState.ActionNodeId;
 
-			if (!selectionState.ActionNodeId.StartsWith("Tbl_"))
+			if (!selectionState.ActionNodeId.StartsWith(TableNodePrefix))
 			{
 				string message  = "";
 				ServerApplication.Strings.LoadLocalString(ref message, this, "SelectionIsNotATable");	

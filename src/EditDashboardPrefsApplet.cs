@@ -33,7 +33,7 @@ namespace Welririx.MyWelririx
 		{
 			_oConfig = oConfig;
 
-			return SwapView("UserControlContainer1", PagePath + "/EditDashboardPrefs.ascx");
+			return SwapView(MyWelririxPage.UserControlContainer, PagePath + "/EditDashboardPrefs.ascx");
 		}
 
 		protected override void SaveStateSettings()

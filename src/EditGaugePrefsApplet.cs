@@ -60,7 +60,7 @@ namespace Welririx.MyWelririx {
 			Welririx.UI.Web.Controls.DashboardGaugeType oGaugeType = Welririx.UI.Web.Controls.DashboardGaugeType.FromStringName(oGaugeConfig.DashboardGaugeGlobalConfig.Type);
 			m_sPageUrl = oGaugeType.PreferencesFormUrl;
 
-			return SwapView("UserControlContainer1", PageUrl);
+			return SwapView(MyWelririxPage.UserControlContainer, PageUrl);
 
 		}
 

@@ -51,7 +51,7 @@ namespace Welririx.MyWelririx
 		public Welririx.Core.Result InitView(GeneralPreferences oPref) {
 			_GeneralPrefs = oPref; 
 
-			return SwapView("UserControlContainer1", PageUrl);
+			return SwapView(MyWelririxPage.UserControlContainer, PageUrl);
 
 		}
 

@@ -36,7 +36,7 @@ namespace Welririx.MyWelririx
 		public Result InitView(GISPreferences preference)
 		{
 			_pref = preference;
-			return SwapView("UserControlContainer1", PageUrl);
+			return SwapView(MyWelririxPage.UserControlContainer, PageUrl);
 		}
 
 		/// <summary>

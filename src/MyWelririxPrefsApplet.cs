@@ -187,7 +187,7 @@ namespace Welririx.MyWelririx
 			InitialLoad()
 		{
 			Result res = Result.Success;
-			Tree oTree = (Tree)FindControl("PreferencesTree");
+			Tree oTree = (Tree)FindControl(m_sTreeControlId);
 			if (oTree != null)
 			{
                 if(CurrentUser.HasPurchasedServerLicense("GIS Map Drawer"))

@@ -15,16 +15,15 @@ namespace Welririx.WorkManagement
 	/// </summary>
 	public class BacklogPrefsApplet : ContainedVisualApplet, IMyWelririxPreferenceApplet
 	{
-		private const string ContainerId = "UserControlContainer1";
 		private const string DaysAheadId = "ebBacklogDaysAhead";
 
 		public Result InitView(MyWelririxItemUserConfig itemConfig, Dictionary<string, object> values)
 		{
 			Result res = Result.Success;
-			System.Web.UI.Control container = FindControl(ContainerId) as System.Web.UI.Control;
+			System.Web.UI.Control container = FindControl(MyWelririxPage.UserControlContainer) as System.Web.UI.Control;
 			if (container == null)
 			{
-				res += new Result(this, 2006, ResultSeverity.Error, "There is no container " + ContainerId + ".");
+				res += new Result(this, 2006, ResultSeverity.Error, "There is no container " + MyWelririxPage.UserControlContainer + ".");
 			}
 			else
 			{
