@@ -240,7 +240,7 @@ namespace Welririx.MyWelririx
 			UpdateQueriesWithDisplayPref(dataTablePager);
 
 			Grid grdMyQueries = FindControl("gdMyQueries") as Grid;
-			if (grdMyQueries != null && grdMyQueries != null)
+			if (grdMyQueries != null)
 			{
 				result += grdMyQueries.AddData(dataTablePager);
 			}
